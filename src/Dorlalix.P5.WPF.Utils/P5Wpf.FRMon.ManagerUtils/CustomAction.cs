@@ -1,0 +1,5 @@
+using System.Reflection;
+
+namespace Dorlalix.P5.WPF.Utils {
+	public delegate object CustomAction<T> ( T holder, MemberInfo info, SerializersMap serializers, params object[] args );
+}

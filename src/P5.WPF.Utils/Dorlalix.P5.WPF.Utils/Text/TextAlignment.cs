@@ -1,0 +1,28 @@
+namespace Dorlalix.P5.WPF.Utils.Text
+{
+    /// <summary>
+    /// Горизонтальное выравнивание текста
+    /// </summary>
+    public enum TextAlignment
+    {
+        /// <summary>
+        /// По левому краю
+        /// </summary>
+        Left,
+
+        /// <summary>
+        /// По правому краю
+        /// </summary>
+        Right,
+
+        /// <summary>
+        /// По центру
+        /// </summary>
+        Center,
+
+        /// <summary>
+        /// По ширине
+        /// </summary>
+        Justify
+    }
+}

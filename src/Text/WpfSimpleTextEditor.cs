@@ -272,8 +272,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
       temp.PreviewMouseLeftButtonDown  += delegate(object a, MouseButtonEventArgs b) { lButtonDownHandler(); };
       temp.ContextMenu       = new ContextMenu();
 
-      ResourceManager rc   = new ResourceManager("Dorlalix.P5.Resources.Rsc.Dorlalix.P5.Wpf.Utils", typeof(Resources).Assembly);
-      CultureInfo     ci   = Resources.INST.CurrentCulture;
+      ResourceManager rc   = new ResourceManager("Dorlalix.P5.Resources.Rsc.Dorlalix.P5.Wpf.Utils", typeof(Dorlalix.P5.Resources.Resources).Assembly);
+      CultureInfo     ci   = Dorlalix.P5.Resources.Resources.INST.CurrentCulture;
       miFormat             = new MenuItem();
       miFormat.Header      = rc.GetString("IDS_WPFU_FORMATDLG_CAPTION", ci);
       miFormat.Click       += delegate(object a, RoutedEventArgs b) {ExecuteCommand(ApplicationCommand.apFormat); };  

@@ -49,9 +49,9 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 			this.PreviewRichTextBox.Selection.Select( this.PreviewRun.ElementStart, this.PreviewRun.ElementEnd );
 			
 			ResourceManager rm = new ResourceManager( "Dorlalix.P5.Resources.Rsc.Dorlalix.P5.Wpf.Utils",
-				typeof( Resources ).Assembly );
+				typeof( Dorlalix.P5.Resources.Resources ).Assembly );
 
-			culture = Dorlalix.P5.Resources.INST.CurrentCulture;
+			culture = Dorlalix.P5.Resources.Resources.INST.CurrentCulture;
 
 			this.Title = rm.GetString( "IDS_WPFU_FORMATDLG_CAPTION", culture );
 			this.tabItemFont.Header = rm.GetString( "IDS_WPFU_FORMATDLG_FONT_CAPTION", culture );
@@ -422,7 +422,7 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 			Int32 intSize = -1;
 			Int32.TryParse( FontSizeTextBox.Text, NumberStyles.Integer, culture, out intSize ); 
 			if( intSize <= 0 ) return; 
-			fontSize.SetSelection( intSize );
+			fontSize.SetSelection( (double)intSize );
 
 			//put cursor to end
 			this.FontSizeTextBox.Select( FontSizeTextBox.Text.Length, FontSizeTextBox.Text.Length );

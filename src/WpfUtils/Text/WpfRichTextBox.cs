@@ -431,10 +431,11 @@ namespace Dorlalix.P5.WPF.Utils.Text
         {
             get
             {
-                return null;
+                return sta.Invoke<WpfTextCallback>("Callback");
             }
             set
             {
+                sta.Invoke("Callback", value);
             }
         }
 
@@ -536,6 +537,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
         public void SetParentWnd(IntPtr hwndParent, Rectangle rect)
         {
+            sta.Invoke("SetParentWnd", hwndParent, rect);
         }
 
         public double Width

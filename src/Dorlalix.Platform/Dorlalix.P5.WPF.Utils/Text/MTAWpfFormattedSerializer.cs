@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using WpfLib;
+using static Dorlalix.P5.WPF.Utils.Text.WpfLib;
 
 namespace Dorlalix.P5.WPF.Utils.Text
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Windows.Controls;
 using System.Reflection;
 using System.Threading;
-using WpfLib;
+using static Dorlalix.P5.WPF.Utils.Text.WpfLib;
 
 using Dorlalix.P5.WinDefs;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-using Dorlalix.P5.WPF.Utils.Text.WpfLib;
+using static Dorlalix.P5.WPF.Utils.Text.WpfLib;
 
 namespace Dorlalix.P5.WPF.Utils
 {

@@ -146,7 +146,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		{
 			foreach (Inline inline in inlines)
 			{
-				if (inline.BaselineAlignment != BaselineAlignment.Baseline &&
+				if (inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
 					DependencyProperty.UnsetValue.Equals(inline.ReadLocalValue(TextElement.FontSizeProperty)))
 				{
 					inline.FontSize = fontSize * 96d / 72d * WpfTextSelection.SUPERSCRIPT_RATIO;
@@ -169,7 +169,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		/// <param name="paragraph">paragraphe dont on souhaite obtenir son format</param>
 		public void GetFormat(Paragraph paragraph)
 		{
-			paragraph.TextAlignment = (TextAlignment)Format.HorizontalAlignment;
+			paragraph.TextAlignment = (System.Windows.TextAlignment)Format.HorizontalAlignment;
 			if (Format.IsGeneralAlignment)
 			{
 				ResourcesHelper.SetResource(paragraph.Resources, GENERAL_ALIGNMENT, Boolean.TrueString);
@@ -243,7 +243,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		/// <param name="textBlock">textblock dont on souhaite obtenir son format</param>
 		public void GetFormat(TextBlock textBlock)
 		{
-			textBlock.TextAlignment = (TextAlignment)Format.HorizontalAlignment;
+			textBlock.TextAlignment = (System.Windows.TextAlignment)Format.HorizontalAlignment;
 			if (Format.IsGeneralAlignment)
 			{
 				ResourcesHelper.SetResource(textBlock.Resources, GENERAL_ALIGNMENT, Boolean.TrueString);
@@ -415,7 +415,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 				fontSize = value;
 				foreach (Inline inline in inlines)
 				{
-					if (inline.BaselineAlignment != BaselineAlignment.Baseline &&
+					if (inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
 						!WpfTextSelection.IsAlignmentForIndividualSize(inline.BaselineAlignment))
 					{
 						inline.FontSize = fontSize * WpfTextSelection.SUPERSCRIPT_RATIO * 96d / 72d;

@@ -57,7 +57,7 @@ namespace Dorlalix.P5.WPF.Utils
     {
       switch (RenderMode)
       {
-        case RenderMode.WPF:
+        case RenderMode.rmWpf:
           RenderWpf(hdc, rect, clipRect);
           break;
         default:

@@ -8,7 +8,6 @@ using Drawing = System.Drawing;
 using Documents = System.Windows.Documents;
 using Input = System.Windows.Input;
 using Media = System.Windows.Media;
-using P5.Utils.STA;
 using System.Windows.Controls.Primitives;
 
 namespace Dorlalix.P5.WPF.Utils.Text

@@ -8,7 +8,6 @@ using Drawing = System.Drawing;
 using Input = System.Windows.Input;
 using Media = System.Windows.Media;
 using Forms = System.Windows.Forms;
-using P5.Utils.STA;
 using System.Diagnostics;
 
 namespace Dorlalix.P5.WPF.Utils.Text

@@ -428,6 +428,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             inline = inline.NextInline;
             if (inline == null)
               break;
+            caretPos = inline.ContentStart;
           }
 
           if (inline == null)

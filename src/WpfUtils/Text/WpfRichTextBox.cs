@@ -106,14 +106,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             miPaste.Click += delegate(Object sender, RoutedEventArgs e) { this.ExecuteCommand(ApplicationCommand.apPaste); };
             MenuItem miFormatDlg = new MenuItem();
             miFormatDlg.Header = resourceManager.GetString("IDS_WPFU_FORMATDLG_CAPTION", currentCulture);
-            miFormatDlg.Click += delegate(Object sender, RoutedEventArgs e)
-            {
-                FormatDialog p = new FormatDialog(this.Selection, this.wpfHost);
-                p.ShowDialog();
-                this.richTextBox.Focus();
-                if (this.Callback != null)
-                    this.Callback.OnSelectionChanged();
-            };
+            miFormatDlg.Click += delegate(Object sender, RoutedEventArgs e) { this.ExecuteCommand(ApplicationCommand.apFormat); };
 
             this.richTextBox.ContextMenu.Items.Add(miFormatDlg);
             this.richTextBox.ContextMenu.Items.Add(new Separator());
@@ -230,6 +223,15 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         public void ExecuteCommand(ApplicationCommand command)
         {
+            if (command == ApplicationCommand.apFormat)
+            {
+                FormatDialog p = new FormatDialog(this.Selection, this.wpfHost);
+                p.ShowDialog();
+                this.richTextBox.Focus();
+                if (this.Callback != null)
+                    this.Callback.OnSelectionChanged();
+                return;
+            }
             WpfEditorCommand.Execute(command, richTextBox);
         }
 

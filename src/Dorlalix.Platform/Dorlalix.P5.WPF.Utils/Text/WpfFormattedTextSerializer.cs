@@ -84,7 +84,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         /// <param name="text">Сериализуемый Текст.</param>
         /// <param name="xaml">Текст в формате Xaml.</param>
-        public static void Save(WpfFormattedText text, Stream xaml)
+        public static void Save(IWpfFormattedText text, Stream xaml)
         {
             if (Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA)
             {

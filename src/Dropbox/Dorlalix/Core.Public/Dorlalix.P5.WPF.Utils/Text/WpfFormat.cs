@@ -34,6 +34,10 @@ namespace Dorlalix.P5.WPF.Utils.Text
         IsItalic = this.	IsItalic,
         IsUnderline = this.	IsUnderline,
         IsStrikethrough = this.	IsStrikethrough,
+        PaddingLeft = this.PaddingLeft,
+        PaddingTop = this.PaddingTop,
+        PaddingRight = this.PaddingRight,
+        PaddingBottom = this.PaddingBottom,
       };
     }
     /// <summary>Горизонтальное положение. </summary>

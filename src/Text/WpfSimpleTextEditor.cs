@@ -416,7 +416,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
           if (inline == null)
           {
             inline = paragraph.Inlines.FirstInline;
-            caretPos = inline.ContentStart;
+            if (inline != null)
+              caretPos = inline.ContentStart;
           }
           while ((inline != null) && (caretPos.DeleteTextInRun(1) == 0))
           {

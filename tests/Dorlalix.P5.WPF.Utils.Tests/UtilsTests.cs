@@ -58,6 +58,26 @@ namespace Dorlalix.P5.WPF.Utils.Tests
         }
 
         [Fact]
+        public void GraphicsHolderDisposesTheGraphicsItHolds()
+        {
+            using (var bitmap = new System.Drawing.Bitmap(4, 4))
+            using (var target = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                IntPtr hdc = target.GetHdc();
+                var holder = new GraphicsHolder();
+                System.Drawing.Graphics held = holder.GetGraphics(hdc);
+                Assert.Same(held, holder.GetGraphics(hdc));
+
+                holder.Dispose();
+
+                Assert.Throws<ArgumentException>(() => held.Clip);
+                Assert.NotSame(held, holder.GetGraphics(hdc));
+                holder.Dispose();
+                target.ReleaseHdc(hdc);
+            }
+        }
+
+        [Fact]
         public void MapLooksUpBothWaysAndRefusesARepeatedKey()
         {
             var map = new Map<int, string>();

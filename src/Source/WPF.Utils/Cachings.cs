@@ -56,7 +56,7 @@ namespace Dorlalix.P5.WPF.Utils
             gdiBmp.Save(memoryStream, ImageFormat.Bmp);
             memoryStream.Seek(0, SeekOrigin.Begin);
             BmpBitmapDecoder source = new BmpBitmapDecoder(memoryStream,
-                BitmapCreateOptions.None, BitmapCacheOption.None);
+                BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             return new ImageBrush(source.Frames[0]);
         }
     }

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace Dorlalix.P5.WPF.Utils
 {
-    public sealed class GraphicsHolder
+    public sealed class GraphicsHolder : IDisposable
     {
         Dictionary<long, Graphics> hdc2graphics = new Dictionary<long, Graphics>();
         public GraphicsHolder() { }
@@ -19,6 +19,13 @@ namespace Dorlalix.P5.WPF.Utils
             graphics = Graphics.FromHdc(hdc);
             hdc2graphics.Add(hdc.ToInt64(), graphics);
             return graphics;
+        }
+
+        public void Dispose()
+        {
+            foreach (Graphics graphics in hdc2graphics.Values)
+                graphics.Dispose();
+            hdc2graphics.Clear();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Interop;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -60,6 +61,11 @@ namespace Dorlalix.P5.WPF.Utils
 
         private Object result;
 
+        /// <summary>
+        /// Ошибка, возникшая в STA потоке при выполнении команды
+        /// </summary>
+        private ExceptionDispatchInfo error;
+
         private Object target;
 
         private ISTAWraperObjectSerializer resultSerializer = null;
@@ -90,6 +96,10 @@ namespace Dorlalix.P5.WPF.Utils
         {
             resultEvent.WaitOne();
             this.command = STAHolderCommand.shcUndefined;
+
+            //Передаем вызывающему ошибку из STA потока
+            if (error != null)
+                error.Throw();
         }
 
         private static void STAThreadBody(Object Obj)
@@ -125,6 +135,7 @@ namespace Dorlalix.P5.WPF.Utils
                                 holder.serializers.DeserializeArgs(holder.args);
 
                             holder.result = null;
+                            holder.error = null;
 
                             switch (holder.command)
                             {
@@ -153,9 +164,9 @@ namespace Dorlalix.P5.WPF.Utils
                                     break;
                             }
                         }
-                        catch
+                        catch (Exception e)
                         {
-
+                            holder.error = ExceptionDispatchInfo.Capture(e is TargetInvocationException ? e.InnerException : e);
                         }
                     }
                     finally
@@ -181,28 +192,32 @@ namespace Dorlalix.P5.WPF.Utils
         {
             //Изолируем вызов для потокобезопасности
             isolatedEvent.WaitOne();
+            try
+            {
+                memberInfo = infoHolders.Get<G>().LookupConstructor(args);
+                //Выполняем команду
+                this.command = STAHolderCommand.shcCreate;
 
-            memberInfo = infoHolders.Get<G>().LookupConstructor(args);
-            //Выполняем команду
-            this.command = STAHolderCommand.shcCreate;
+                //Сохраняем параметры вызова
+                this.args = args;
 
-            //Сохраняем параметры вызова
-            this.args = args;
+                //Сериализуем параметры если нужно
+                if (useSerializers)
+                    serializers.SerializeArgs(args);
 
-            //Сериализуем параметры если нужно
-            if (useSerializers)
-                serializers.SerializeArgs(args);
+                Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
 
-            Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
+                //Ждем выполнения команды
+                WaitForResultEvent();
 
-            //Ждем выполнения команды
-            WaitForResultEvent();
-
-            G toReturn = (G)this.result;
-          
-            //Конец изоляции
-            isolatedEvent.Set();
-            return toReturn;
+                G toReturn = (G)this.result;
+                return toReturn;
+            }
+            finally
+            {
+                //Конец изоляции
+                isolatedEvent.Set();
+            }
         }
         
         /// <summary>
@@ -214,18 +229,22 @@ namespace Dorlalix.P5.WPF.Utils
         {
             //Изолируем вызов для потокобезопасности
             isolatedEvent.WaitOne();
+            try
+            {
+                //Выполняем команду
+                this.command = STAHolderCommand.shcDispose;
 
-            //Выполняем команду
-            this.command = STAHolderCommand.shcDispose;
+                this.target = obj;
+                Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
 
-            this.target = obj;
-            Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
-
-            //Ждем выполнения команды
-            WaitForResultEvent();
-
-            //Конец изоляции
-            isolatedEvent.Set();
+                //Ждем выполнения команды
+                WaitForResultEvent();
+            }
+            finally
+            {
+                //Конец изоляции
+                isolatedEvent.Set();
+            }
         }
 
         /// <summary>
@@ -235,32 +254,36 @@ namespace Dorlalix.P5.WPF.Utils
         {
             //Изолируем вызов для потокобезопасности
             isolatedEvent.WaitOne();
+            try
+            {
+                memberInfo = infoHolders.Get<T>().Lookup(name, args, true);
+                //Выполняем команду
+                this.command = STAHolderCommand.shcInvokeResult;
 
-            memberInfo = infoHolders.Get<T>().Lookup(name, args, true);
-            //Выполняем команду
-            this.command = STAHolderCommand.shcInvokeResult;
+                //Сохраняем параметры вызова
+                this.args = args;
+                this.target = obj;
 
-            //Сохраняем параметры вызова
-            this.args = args;
-            this.target = obj;
+                //Сериализуем параметры если нужно
+                if (useSerializers)
+                    serializers.SerializeArgs(args);
 
-            //Сериализуем параметры если нужно
-            if (useSerializers)
-                serializers.SerializeArgs(args);
+                Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
 
-            Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
+                //Ждем выполнения команды
+                WaitForResultEvent();
 
-            //Ждем выполнения команды
-            WaitForResultEvent();
-
-            G toReturn = (G)this.result;
-            //Десериализуем если есть сериализатор
-            if (resultSerializer != null)
-                toReturn = (G)resultSerializer.Load(this.result);
-            
-            //Конец изоляции
-            isolatedEvent.Set();
-            return toReturn;
+                G toReturn = (G)this.result;
+                //Десериализуем если есть сериализатор
+                if (resultSerializer != null)
+                    toReturn = (G)resultSerializer.Load(this.result);
+                return toReturn;
+            }
+            finally
+            {
+                //Конец изоляции
+                isolatedEvent.Set();
+            }
         }
 
         /// <summary>
@@ -270,25 +293,29 @@ namespace Dorlalix.P5.WPF.Utils
         {
             //Изолируем вызов для потокобезопасности
             isolatedEvent.WaitOne();
+            try
+            {
+                memberInfo = infoHolders.Get<T>().Lookup(name, args, false);
+                //Выполняем команду
+                this.command = STAHolderCommand.shcInvoke;
 
-            memberInfo = infoHolders.Get<T>().Lookup(name, args, false);
-            //Выполняем команду
-            this.command = STAHolderCommand.shcInvoke;
+                this.args = args;
+                this.target = obj;
 
-            this.args = args;
-            this.target = obj;
+                //Сериализуем параметры если нужно
+                if (useSerializers)
+                    serializers.SerializeArgs(args);
 
-            //Сериализуем параметры если нужно
-            if (useSerializers)
-                serializers.SerializeArgs(args);
+                Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
 
-            Win.PostThreadMessage(this.staThreadId, staMessage, UIntPtr.Zero, IntPtr.Zero);
-
-            //Ждем выполнения команды
-            WaitForResultEvent();
-
-            //Конец изоляции
-            isolatedEvent.Set();
+                //Ждем выполнения команды
+                WaitForResultEvent();
+            }
+            finally
+            {
+                //Конец изоляции
+                isolatedEvent.Set();
+            }
         }
     }
 }

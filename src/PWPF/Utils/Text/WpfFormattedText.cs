@@ -146,7 +146,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		{
 			foreach (Inline inline in inlines)
 			{
-				if (inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
+				if (fontSize > 0 && inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
 					DependencyProperty.UnsetValue.Equals(inline.ReadLocalValue(TextElement.FontSizeProperty)))
 				{
 					inline.FontSize = fontSize * 96d / 72d * WpfTextSelection.SUPERSCRIPT_RATIO;

@@ -81,8 +81,10 @@ namespace Dorlalix.P5.WPF.Utils
         memoryStream.Seek(0, SeekOrigin.Begin);
         memoryStream.SetLength(0);
         pngEncoder.Save(memoryStream);
-        var tmpBitmap = new Drawing.Bitmap(memoryStream);
-        graphics.SetClip(clipRect); graphics.DrawImage(tmpBitmap, rect.Location); graphics.ResetClip();
+        using (var tmpBitmap = new Drawing.Bitmap(memoryStream))
+        {
+          graphics.SetClip(clipRect); graphics.DrawImage(tmpBitmap, rect.Location); graphics.ResetClip();
+        }
       }
     }
 		public MemoryStream RenderWpfToPng(float DpiX, float DpiY, System.Drawing.RectangleF rect)
@@ -97,7 +99,7 @@ namespace Dorlalix.P5.WPF.Utils
 				memoryStream.Seek(0, SeekOrigin.Begin);
 				memoryStream.SetLength(0);
 				pngEncoder.Save(memoryStream);
-				return new MemoryStream(memoryStream.GetBuffer(), 0, (int)memoryStream.Length, false);
+				return new MemoryStream(memoryStream.ToArray(), false);
 		}
 		private void _RenderGdi(System.Drawing.Graphics g, IntPtr hdc, System.Drawing.RectangleF rect, System.Drawing.RectangleF clipRect)
 		{
@@ -151,6 +153,7 @@ namespace Dorlalix.P5.WPF.Utils
     public void Dispose()
     {
       this.elementHost.Dispose();
+      this.graphicsHolder.Dispose();
     }
 
     public static bool IsPrinter( float DpiX , float DpiY )

@@ -24,7 +24,7 @@ namespace Dorlalix.P5.Utils
         /// <summary>
         /// Данные кеша.
         /// </summary>
-        private System.Collections.Generic.Dictionary<Key, Value> d = new System.Collections.Generic.Dictionary<Key, Value>();
+        private System.Collections.Generic.Dictionary<Key, Value> entries = new System.Collections.Generic.Dictionary<Key, Value>();
         /// <summary>
         /// Стратегия извлечения и добавления значений. По умолчанию <see cref="NeverEvictFromCache"/>.
         /// </summary>
@@ -63,7 +63,7 @@ namespace Dorlalix.P5.Utils
         public Value Get(Key key)
         {
             Value value;
-            if (d.TryGetValue(key, out value))
+            if (entries.TryGetValue(key, out value))
             {
                 evictionStrategy.OnGetExistingValue(key, value);
                 return value;
@@ -71,11 +71,11 @@ namespace Dorlalix.P5.Utils
             if (evictionStrategy.ShouldEvict())
             {
                 Key evictKey = evictionStrategy.FindEvict();
-                d.Remove(evictKey);
+                entries.Remove(evictKey);
                 evictionStrategy.OnEvict(evictKey);
             }
             value = valueCreator(key);
-            d.Add(key, value);
+            entries.Add(key, value);
             evictionStrategy.OnCreateValue(key, value);
             return value;
         }
@@ -88,13 +88,13 @@ namespace Dorlalix.P5.Utils
         public void Add(Key key, Value value)
         {
             // Если значение с таким ключом уже есть, заменяем его на новое.
-            if (d.ContainsKey(key))
+            if (entries.ContainsKey(key))
             {
-                d[key] = value;
+                entries[key] = value;
             }
             else
             {
-                d.Add(key, value);
+                entries.Add(key, value);
             }
             evictionStrategy.OnAdd(key, value);
         }
@@ -105,9 +105,9 @@ namespace Dorlalix.P5.Utils
         /// <param name="key">Ключ значения.</param>
         public void Evict(Key key)
         {
-            if (d.ContainsKey(key))
+            if (entries.ContainsKey(key))
             {
-                d.Remove(key);
+                entries.Remove(key);
                 evictionStrategy.OnManualEvict(key);
             }
         }

@@ -11,8 +11,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
       FontFamilies = new List<string>();
       var installedFonts = new System.Drawing.Text.InstalledFontCollection();
-      foreach (FontFamily d in installedFonts.Families)
-        FontFamilies.Add(d.Name);
+      foreach (FontFamily family in installedFonts.Families)
+        FontFamilies.Add(family.Name);
     }
     /// <summary>Эталонный экземпляр естественного класса <c>FontCollection</c>. </summary>
     public static readonly FontCollection INST = new FontCollection();

@@ -66,9 +66,9 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 			this.UnderLineCheckBox.Content = rm.GetString( "IDS_WPFU_FORMATDLG_FONT_UNDERLINE", culture );
 			this.OverLineCheckBox.Content = rm.GetString( "IDS_WPFU_FORMATDLG_FONT_OVERLINE", culture );
 			this.labelPreview.Content = rm.GetString( "IDS_WPFU_FORMATDLG_FONT_SAMPLE", culture );
-			this.button1.Content = rm.GetString( "IDS_WPFU_FORMATDLG_CANCEL", culture );
+			this.buttonCancel.Content = rm.GetString( "IDS_WPFU_FORMATDLG_CANCEL", culture );
 
-			this.tabItem2.Header = rm.GetString( "IDS_WPFU_FORMATDLG_INDENTS", culture );
+			this.tabItemIndents.Header = rm.GetString( "IDS_WPFU_FORMATDLG_INDENTS", culture );
 			this.labelAlignment.Content = rm.GetString( "IDS_WPFU_FORMATDLG_INDENTS_ALINGMENT", culture );
 			this.labelIndent.Content = rm.GetString( "IDS_WPFU_FORMATDLG_INDENT", culture );
 			this.labelFirstLine.Content = rm.GetString( "IDS_WPFU_FORMATDLG_INDENTS_FIRST_LINE", culture );
@@ -219,8 +219,8 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 				foreach( object item in lbFontStyle.Items ) {
 					if( item.ToString().ToLower() == txtFontStyle.Text.ToLower() ) {
 						lbFontStyle.SelectedItem = item;
-						int textLenght = item.ToString().Length;
-						txtFontStyle.Select( textLenght, textLenght );
+						int textLength = item.ToString().Length;
+						txtFontStyle.Select( textLength, textLength );
 						break;
 					}
 				}
@@ -341,15 +341,15 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 		/// </summary>
 		private void SetDecoration() {
 			if( formatSettings.TextDecorationCollection != null ) {
-				bool fl1 = false, fl2 = false, fl3 = false;
+				bool strikethrough = false, underline = false, overline = false;
 				foreach( TextDecoration td in formatSettings.TextDecorationCollection ) {
-					if( td.Location == TextDecorationLocation.Strikethrough ) fl1 = true;
-					if( td.Location == TextDecorationLocation.Underline ) fl2 = true;
-					if( td.Location == TextDecorationLocation.OverLine ) fl3 = true;
+					if( td.Location == TextDecorationLocation.Strikethrough ) strikethrough = true;
+					if( td.Location == TextDecorationLocation.Underline ) underline = true;
+					if( td.Location == TextDecorationLocation.OverLine ) overline = true;
 				}
-				StrikethroughCheckBox.IsChecked = fl1;
-				UnderLineCheckBox.IsChecked = fl2;
-				OverLineCheckBox.IsChecked = fl3;
+				StrikethroughCheckBox.IsChecked = strikethrough;
+				UnderLineCheckBox.IsChecked = underline;
+				OverLineCheckBox.IsChecked = overline;
 				previewSelection.Decorations = formatSettings.TextDecorationCollection;
 			} else {
 				if( formatSettings.StrikethroughDiffers ) {
@@ -445,10 +445,10 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 		//set the visibility of "indents and interval" tab
 		public bool MarginsSetupVisible {
 			get {
-				return this.tabItem2.Visibility == Visibility.Visible; 
+				return this.tabItemIndents.Visibility == Visibility.Visible; 
 			} 
 			set {
-				this.tabItem2.Visibility = value ? Visibility.Visible : Visibility.Hidden;
+				this.tabItemIndents.Visibility = value ? Visibility.Visible : Visibility.Hidden;
 			}
 		}
 	}

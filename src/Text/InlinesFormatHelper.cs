@@ -557,8 +557,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
 				{
 					TextDecorationCollection col = (TextDecorationCollection)colObj;
 
-					TextDecoration str = col.FirstOrDefault(d => d.Location.Equals(location));
-					if (str != null)
+					TextDecoration decoration = col.FirstOrDefault(d => d.Location.Equals(location));
+					if (decoration != null)
 					{
 						TextDecorationCollection newCol = new TextDecorationCollection();
 						foreach (var dec in col)

@@ -32,7 +32,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
           this.formattedText = formattedText;
       }
 
-      private bool IsSTATread()
+      private bool IsSTAThread()
     {
       return System.Threading.Thread.CurrentThread.GetApartmentState() ==
                               System.Threading.ApartmentState.STA;
@@ -49,7 +49,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="txt">Содержимое, вводимое в текстовую строку. </param>
     public void Append( IWpfFormattedText txt )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.Append( txt );
       else
         WpfLib.StaHolder.Invoke( formattedText , "Append" , txt );
@@ -60,7 +60,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="property">Установленные свойства текста.</param>
     public void ClearInlinesProperty( WpfFormatProperty property )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.ClearInlinesProperty( property );
       else
         WpfLib.StaHolder.Invoke( formattedText , "ClearInlinesProperty" , property );
@@ -71,14 +71,14 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
       get
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           return formattedText.Format;
         else
           return WpfLib.StaHolder.Invoke<WpfFormattedText , WpfTextFormat>( formattedText , "Format" );
       }
       set
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           formattedText.Format = value;
         else
           WpfLib.StaHolder.Invoke( formattedText , "Format" , value );
@@ -90,14 +90,14 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
       get
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           return formattedText.FontSize;
         else
           return WpfLib.StaHolder.Invoke<WpfFormattedText , double>( formattedText , "FontSize" );
       }
       set
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           formattedText.FontSize = value;
         else
           WpfLib.StaHolder.Invoke( formattedText , "FontSize" , value );
@@ -107,7 +107,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="textBlock">Фиксированный текст.</param>
     public void GetFormat( Controls.TextBlock textBlock )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.GetFormat( textBlock );
       else
         WpfLib.StaHolder.Invoke( formattedText , "GetFormat" , textBlock );
@@ -117,7 +117,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="paragraph">Параграф.</param>
     public void GetFormat( Documents.Paragraph paragraph )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.GetFormat( paragraph );
       else
         WpfLib.StaHolder.Invoke( formattedText , "GetFormat" , paragraph );
@@ -127,7 +127,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="duplicateInlines">Режим дубляжа объекта <c>Inline</c>. </param>
     public void GetInlines( Controls.TextBlock textBlock , bool duplicateInlines )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.GetInlines( textBlock , duplicateInlines );
       else
         WpfLib.StaHolder.Invoke( formattedText , "GetInlines" , textBlock , duplicateInlines );
@@ -137,7 +137,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="paragraph">Параграф.</param>
     public void GetInlines( Documents.Paragraph paragraph , bool duplicateInlines )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.GetInlines( paragraph , duplicateInlines );
       else
         WpfLib.StaHolder.Invoke( formattedText , "GetInlines" , paragraph , duplicateInlines );
@@ -147,7 +147,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
       get
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           return formattedText.Inlines;
         else
           return WpfLib.StaHolder.Invoke<WpfFormattedText , ICollection<Documents.Inline>>( formattedText , "Inlines" );
@@ -160,7 +160,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
       get
       {
-        if ( IsSTATread() )
+        if ( IsSTAThread() )
           return formattedText.IsPlainText;
         else
           return WpfLib.StaHolder.Invoke<WpfFormattedText , bool>( formattedText , "IsPlainText" );
@@ -170,7 +170,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="textBlock">Блочный текст. </param>
     public void SetFormat( Controls.TextBlock textBlock )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.SetFormat( textBlock );
       else
         WpfLib.StaHolder.Invoke( formattedText , "SetFormat" , textBlock );
@@ -179,7 +179,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="paragraph">Параграф. </param>
     public void SetFormat( Documents.Paragraph paragraph )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.SetFormat( paragraph );
       else
         WpfLib.StaHolder.Invoke( formattedText , "SetFormat" , paragraph );
@@ -188,7 +188,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="blocks">Блочная коллекция. </param>
     public void SetInlines( Documents.BlockCollection blocks )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.SetInlines( blocks );
       else
         WpfLib.StaHolder.Invoke( formattedText , "SetInlines" , blocks );
@@ -197,7 +197,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <param name="textBlock">Блочный текст. </param>
     public void SetInlines( Controls.TextBlock textBlock )
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         formattedText.SetInlines( textBlock );
       else
         WpfLib.StaHolder.Invoke( formattedText , "SetInlines" , textBlock );
@@ -207,7 +207,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// <returns>Текст.</returns>
     public string ToPlainText()
     {
-      if ( IsSTATread() )
+      if ( IsSTAThread() )
         return formattedText.ToPlainText();
       else
         return WpfLib.StaHolder.Invoke<WpfFormattedText , string>( formattedText , "ToPlainText" );

@@ -15,50 +15,50 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		// Выполняет указанную команду <paramref name="command"/> в Элементе визуализации типа объекта  <paramref name="target"/>.
 		public static void Execute(ApplicationCommand command, IInputElement target)
 		{
-			RoutedUICommand newId = null;
+			RoutedUICommand routedCommand = null;
 			switch (command)
 			{
 				case ApplicationCommand.apCopy:
 					{
-						newId = ApplicationCommands.Copy;
+						routedCommand = ApplicationCommands.Copy;
 						break;
 					}
 
 				case ApplicationCommand.apPaste:
 					{
-						newId = ApplicationCommands.Paste;
+						routedCommand = ApplicationCommands.Paste;
 						break;
 					}
 
 				case ApplicationCommand.apCut:
 					{
-						newId = ApplicationCommands.Cut;
+						routedCommand = ApplicationCommands.Cut;
 						break;
 					}
 
 				case ApplicationCommand.apRedo:
 					{
-						newId = ApplicationCommands.Redo;
+						routedCommand = ApplicationCommands.Redo;
 						break;
 					}
 
 				case ApplicationCommand.apUndo:
 					{
-						newId = ApplicationCommands.Undo;
+						routedCommand = ApplicationCommands.Undo;
 						break;
 					}
 
 				case ApplicationCommand.apSelectAll:
 					{
-						newId = ApplicationCommands.SelectAll;
+						routedCommand = ApplicationCommands.SelectAll;
 						break;
 					}
 			}
 
-			if (ApplicationCommands.Paste.Equals(newId) && Clipboard.ContainsImage())
+			if (ApplicationCommands.Paste.Equals(routedCommand) && Clipboard.ContainsImage())
 				return;
 
-			newId.Execute(null, target);
+			routedCommand.Execute(null, target);
 		}
     }
 }

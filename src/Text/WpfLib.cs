@@ -27,8 +27,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         }
 
         var r = new Run();
-        var d = FileVersionInfo.GetVersionInfo(typeof(System.Windows.Documents.Run).Assembly.Location);
-        var version = new Version(d.ProductMajorPart, d.ProductMinorPart, d.ProductBuildPart, d.ProductPrivatePart);
+        var versionInfo = FileVersionInfo.GetVersionInfo(typeof(System.Windows.Documents.Run).Assembly.Location);
+        var version = new Version(versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart, versionInfo.ProductPrivatePart);
         isLoaded = version > new Version(3, 0, 6920, 1109);
 
         // Это не любое возможное, однако это условно допустимое определение

@@ -31,7 +31,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
     {
         private WpfHost wpfHost;
         private RichTextBox richTextBox;
-        private RichTextBox richTextBox2;
+        private RichTextBox renderRichTextBox;
         private WpfRenderer renderer;
         private WpfTextSelection selection;
 
@@ -81,10 +81,10 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 InitializeContextMenu();
 
             //внутреннее поле, отвечающее за рендер в растровое изображение
-            richTextBox2 = new RichTextBox();
-            richTextBox2.BorderThickness = new Thickness(0);
-            richTextBox2.RenderTransform = new ScaleTransform(1, 1);
-            renderer = new WpfRenderer(this.richTextBox2);
+            renderRichTextBox = new RichTextBox();
+            renderRichTextBox.BorderThickness = new Thickness(0);
+            renderRichTextBox.RenderTransform = new ScaleTransform(1, 1);
+            renderer = new WpfRenderer(this.renderRichTextBox);
         }
 
         private void InitializeContextMenu()
@@ -215,7 +215,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         public void InvalidateDocument()
         {
-            richTextBox2.Document = WpfDuplicate.Duplicate<FlowDocument>(richTextBox.Document);
+            renderRichTextBox.Document = WpfDuplicate.Duplicate<FlowDocument>(richTextBox.Document);
         }
 
         /// <summary>
@@ -225,8 +225,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         {
             if (command == ApplicationCommand.apFormat)
             {
-                FormatDialog p = new FormatDialog(this.Selection, this.wpfHost);
-                p.ShowDialog();
+                FormatDialog formatDialog = new FormatDialog(this.Selection, this.wpfHost);
+                formatDialog.ShowDialog();
                 this.richTextBox.Focus();
                 if (this.Callback != null)
                     this.Callback.OnSelectionChanged();
@@ -295,7 +295,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 this.richTextBox.UpdateLayout();
                 //применение трансфомации
                 (this.richTextBox.RenderTransform as ScaleTransform).ScaleX = value;
-                (this.richTextBox2.RenderTransform as ScaleTransform).ScaleX = value;
+                (this.renderRichTextBox.RenderTransform as ScaleTransform).ScaleX = value;
             }
         }
 
@@ -323,7 +323,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 this.richTextBox.UpdateLayout();
                 //применение трансфомации
                 (this.richTextBox.RenderTransform as ScaleTransform).ScaleY = value;
-                (this.richTextBox2.RenderTransform as ScaleTransform).ScaleY = value;
+                (this.renderRichTextBox.RenderTransform as ScaleTransform).ScaleY = value;
             }
         }
         /// <summary>
@@ -333,9 +333,9 @@ namespace Dorlalix.P5.WPF.Utils.Text
         { 
             get
             {
-                if ((this.richTextBox2.Background as SolidColorBrush) != null)
+                if ((this.renderRichTextBox.Background as SolidColorBrush) != null)
                 {
-                    System.Windows.Media.Color m = (this.richTextBox2.Background as SolidColorBrush).Color;
+                    System.Windows.Media.Color m = (this.renderRichTextBox.Background as SolidColorBrush).Color;
                     return Color.FromArgb(m.A, m.R, m.G, m.B);
                 }
                 else
@@ -344,7 +344,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             set
             {           
                 System.Windows.Media.Color m = System.Windows.Media.Color.FromArgb(value.A, value.R, value.G, value.B);
-                this.richTextBox2.Background = new SolidColorBrush(m);
+                this.renderRichTextBox.Background = new SolidColorBrush(m);
             }        
         }
 
@@ -357,7 +357,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             PointF dpiFactor = WpfRenderer.GetDpiFactor(Graphics.FromHdc(hdc));
             renderer.ElementHost.Width = (int)((rect.Width * 96 * dpiFactor.X) / 25.4f / ScaleX);
             renderer.ElementHost.Height = (int)((rect.Height * 96 * dpiFactor.Y) / 25.4f / ScaleY);
-            richTextBox2.UpdateLayout();
+            renderRichTextBox.UpdateLayout();
             renderer.Render(hdc, rect, clipRect);
         }
 
@@ -366,7 +366,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             PointF dpiFactor = WpfRenderer.GetDpiFactor(DpiX, DpiY);
             renderer.ElementHost.Width = (int)((rect.Width * 96 * dpiFactor.X) / 25.4f / ScaleX);
             renderer.ElementHost.Height = (int)((rect.Height * 96 * dpiFactor.Y) / 25.4f / ScaleY);
-            richTextBox2.UpdateLayout();
+            renderRichTextBox.UpdateLayout();
 
             return renderer.RenderWpfToPng(DpiX, DpiY, rect);
         }
@@ -376,11 +376,11 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         public SizeF MeasureText(SizeF Size)
         {
-            richTextBox2.Width = Double.NaN;
-            richTextBox2.Height = Double.NaN;
-            richTextBox2.Measure(new System.Windows.Size((int)Size.Width, (int)Size.Height));
+            renderRichTextBox.Width = Double.NaN;
+            renderRichTextBox.Height = Double.NaN;
+            renderRichTextBox.Measure(new System.Windows.Size((int)Size.Width, (int)Size.Height));
 
-            return new SizeF((float)richTextBox2.DesiredSize.Width, (float)richTextBox2.DesiredSize.Height);
+            return new SizeF((float)renderRichTextBox.DesiredSize.Width, (float)renderRichTextBox.DesiredSize.Height);
         }
 
         /// <summary>

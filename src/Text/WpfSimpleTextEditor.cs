@@ -77,8 +77,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
       using(Graphics g = Graphics.FromHwnd(wpfHost.Handle))
         dpiFactor = WpfRenderer.GetDpiFactor(g);
 
-      KeyGesture  reselectail = new KeyGesture(Key.L, ModifierKeys.Alt);
-      richTextBox.InputBindings.Add(new KeyBinding(ApplicationCommands.SelectAll, reselectail));
+      KeyGesture  selectAllGesture = new KeyGesture(Key.L, ModifierKeys.Alt);
+      richTextBox.InputBindings.Add(new KeyBinding(ApplicationCommands.SelectAll, selectAllGesture));
       wpfHost.DlgCodeWorkaround();
       GC.Collect();
     }
@@ -272,23 +272,23 @@ namespace Dorlalix.P5.WPF.Utils.Text
       temp.PreviewMouseLeftButtonDown  += delegate(object a, MouseButtonEventArgs b) { lButtonDownHandler(); };
       temp.ContextMenu       = new ContextMenu();
 
-      ResourceManager rc   = new ResourceManager("Dorlalix.P5.Resources.Rsc.Dorlalix.P5.Wpf.Utils", typeof(Dorlalix.P5.Resources.Resources).Assembly);
-      CultureInfo     ci   = Dorlalix.P5.Resources.Resources.INST.CurrentCulture;
+      ResourceManager resourceManager = new ResourceManager("Dorlalix.P5.Resources.Rsc.Dorlalix.P5.Wpf.Utils", typeof(Dorlalix.P5.Resources.Resources).Assembly);
+      CultureInfo     currentCulture  = Dorlalix.P5.Resources.Resources.INST.CurrentCulture;
       miFormat             = new MenuItem();
-      miFormat.Header      = rc.GetString("IDS_WPFU_FORMATDLG_CAPTION", ci);
+      miFormat.Header      = resourceManager.GetString("IDS_WPFU_FORMATDLG_CAPTION", currentCulture);
       miFormat.Click       += delegate(object a, RoutedEventArgs b) {ExecuteCommand(ApplicationCommand.apFormat); };  
       temp.ContextMenu.Items.Add(miFormat);
            
       temp.ContextMenu.Items.Add(new Separator());
 
       MenuItem        mi   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_FORMATDLG_UNDO", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_FORMATDLG_UNDO", currentCulture);
       mi.Command           = ApplicationCommands.Undo;
       mi.CommandTarget     = temp;
       temp.ContextMenu.Items.Add(mi);
 
       mi                   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_FORMATDLG_REDO", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_FORMATDLG_REDO", currentCulture);
       mi.Command           = ApplicationCommands.Redo;
       mi.CommandTarget     = temp;
       temp.ContextMenu.Items.Add(mi);
@@ -296,25 +296,25 @@ namespace Dorlalix.P5.WPF.Utils.Text
       temp.ContextMenu.Items.Add(new Separator());
 
       mi                   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_CUT", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_CUT", currentCulture);
       mi.Command           = ApplicationCommands.Cut;
       mi.CommandTarget     = temp;
       temp.ContextMenu.Items.Add(mi);
 
       mi                   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_COPY", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_COPY", currentCulture);
       mi.Click             += delegate(object a, RoutedEventArgs b) {ExecuteCommand(ApplicationCommand.apCopy); };  
       temp.ContextMenu.Items.Add(mi);
 
       mi                   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_PASTE", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_PASTE", currentCulture);
       mi.Click             += delegate(object a, RoutedEventArgs b) {ExecuteCommand(ApplicationCommand.apPaste); };  
       temp.ContextMenu.Items.Add(mi);
 
       temp.ContextMenu.Items.Add(new Separator());
 
       mi                   = new MenuItem();
-      mi.Header            = rc.GetString("IDS_WPFU_FORMATDLG_SELECTALL", ci);
+      mi.Header            = resourceManager.GetString("IDS_WPFU_FORMATDLG_SELECTALL", currentCulture);
       mi.Command           = ApplicationCommands.SelectAll;
       mi.CommandTarget     = temp;
       temp.ContextMenu.Items.Add(mi);
@@ -559,14 +559,14 @@ namespace Dorlalix.P5.WPF.Utils.Text
         p.TextAlignment          = (System.Windows.TextAlignment)value.Format.HorizontalAlignment;
         richTextBox.Document.Blocks.Add(p);
 
-        float my25_4    = dpiFactor.X * 96.0f / 25.4f;
-        float mx25_4    = dpiFactor.Y * 96.0f / 25.4f;
+        float pixelsPerMmX = dpiFactor.X * 96.0f / 25.4f;
+        float pixelsPerMmY = dpiFactor.Y * 96.0f / 25.4f;
 
         richTextBox.Document.PagePadding = new Thickness(
-            value.Format.PaddingLeft * my25_4,
-            value.Format.PaddingTop * mx25_4,
-            value.Format.PaddingRight * my25_4,
-            value.Format.PaddingBottom * mx25_4
+            value.Format.PaddingLeft * pixelsPerMmX,
+            value.Format.PaddingTop * pixelsPerMmY,
+            value.Format.PaddingRight * pixelsPerMmX,
+            value.Format.PaddingBottom * pixelsPerMmY
                 );
         format = value.Format.Duplicate();
       }
@@ -589,8 +589,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
           richTextBox.HorizontalAlignment = HorizontalAlignment.Stretch;
         }
         richTextBox.UpdateLayout();
-        ScaleTransform tranform = (richTextBox.RenderTransform as ScaleTransform);  
-        tranform.ScaleX = value;
+        ScaleTransform transform = (richTextBox.RenderTransform as ScaleTransform);  
+        transform.ScaleX = value;
       }
     }
 
@@ -611,8 +611,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
           richTextBox.VerticalAlignment = VerticalAlignment.Stretch;
         }
         richTextBox.UpdateLayout();
-        ScaleTransform tranform = (richTextBox.RenderTransform as ScaleTransform);  
-        tranform.ScaleY = value;
+        ScaleTransform transform = (richTextBox.RenderTransform as ScaleTransform);  
+        transform.ScaleY = value;
 
       }
     }

@@ -6,7 +6,7 @@ namespace Dorlalix.P5.WPF.Utils
 {
     public sealed class RenderTargetBitmapHolder : Cache<ulong, RenderTargetBitmap>
     {
-        const int MULTIPLIER = 8192;
+        const ulong MULTIPLIER = 8192;
 
         public RenderTargetBitmapHolder()
             : base(CreateBitmap)
@@ -15,18 +15,18 @@ namespace Dorlalix.P5.WPF.Utils
 
         public RenderTargetBitmap GetBitmap(int width, int height, int dpiX, int dpiY)
         {
-            return Get((ulong)width + (ulong)height * (ulong)MULTIPLIER + (ulong)dpiX * (ulong)MULTIPLIER * (ulong)MULTIPLIER + (ulong)dpiY * (ulong)MULTIPLIER * (ulong)MULTIPLIER * (ulong)MULTIPLIER);
+            return Get((ulong)width + (ulong)height * MULTIPLIER + (ulong)dpiX * MULTIPLIER * MULTIPLIER + (ulong)dpiY * MULTIPLIER * MULTIPLIER * MULTIPLIER);
         }
 
         private static RenderTargetBitmap CreateBitmap(ulong hash)
         {
-            ulong w = hash % (ulong)MULTIPLIER;
-            hash /= (ulong)MULTIPLIER;
-            ulong h = hash % (ulong)MULTIPLIER;
-            hash /= (ulong)MULTIPLIER;
-            ulong dpiX = hash % (ulong)MULTIPLIER;
-            hash /= (ulong)MULTIPLIER;
-            ulong dpiY = hash % (ulong)MULTIPLIER;
+            ulong w = hash % MULTIPLIER;
+            hash /= MULTIPLIER;
+            ulong h = hash % MULTIPLIER;
+            hash /= MULTIPLIER;
+            ulong dpiX = hash % MULTIPLIER;
+            hash /= MULTIPLIER;
+            ulong dpiY = hash % MULTIPLIER;
             if (w <= 0)
                 w = 1;
 

@@ -210,8 +210,7 @@ namespace Dorlalix.P5.WPF.Utils
                 //Ждем выполнения команды
                 WaitForResultEvent();
 
-                G toReturn = (G)this.result;
-                return toReturn;
+                return (G)this.result;
             }
             finally
             {

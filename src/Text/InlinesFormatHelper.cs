@@ -439,8 +439,6 @@ namespace Dorlalix.P5.WPF.Utils.Text
 		{
 			Object unsetValue = DependencyProperty.UnsetValue;
 
-			inline.ReadLocalValue(TextElement.FontFamilyProperty);
-
 			if (!unsetValue.Equals(inline.ReadLocalValue(TextElement.FontFamilyProperty)))
 				return false;
 

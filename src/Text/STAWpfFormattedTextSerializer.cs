@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Windows.Controls;
-using System.Reflection;
 using System.Threading;
 using static Dorlalix.P5.WPF.Utils.Text.WpfLib;
 
 using Dorlalix.P5.WinDefs;
-using System.Diagnostics;
 
 namespace Dorlalix.P5.WPF.Utils.Text
 {
@@ -15,12 +13,6 @@ namespace Dorlalix.P5.WPF.Utils.Text
     /// </summary>
     internal sealed class STAWpfFormattedTextSerializer
     {
-		private static MethodBase GetCallingMethod() 
-		{
-			StackTrace st = new StackTrace();
-			return st.GetFrame(2).GetMethod();
-		}
-
         /// <summary>
         /// Десериализует Текст по заданной нотации Xaml из строки.
         /// </summary>
@@ -43,8 +35,6 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
                 ret.SetFormat(textBlock);
 
-                GetCallingMethod();
-
 				if (Thread.CurrentThread.IsBackground)
                     return new MTAWpfFormattedText( ret );
 
@@ -65,13 +55,9 @@ namespace Dorlalix.P5.WPF.Utils.Text
         {
 			TextBlock textBlock = (TextBlock)P5XamlReader.Load(xaml);
 
-			GetCallingMethod();
-
 			var ret = new WpfFormattedText();
 			ret.SetInlines(textBlock);
 			ret.SetFormat(textBlock);
-
-			GetCallingMethod();
 
 			if (Thread.CurrentThread.IsBackground)
 				return new MTAWpfFormattedText(ret);

@@ -160,8 +160,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             if (msg == WinConst.WM_GETDLGCODE)
             {
                 handled = true;
-                IntPtr DialogCode = new IntPtr(WinConst.DLGC_WANTALLKEYS | WinConst.DLGC_WANTCHARS);
-                return DialogCode;
+                return new IntPtr(WinConst.DLGC_WANTALLKEYS | WinConst.DLGC_WANTCHARS);
             }
 
             return new IntPtr(0);

@@ -22,11 +22,11 @@ namespace Dorlalix.P5.WPF.Utils.Text
         if (System.Threading.Thread.CurrentThread.GetApartmentState() ==
                                           System.Threading.ApartmentState.STA)
         {
-          var s = new System.Windows.Interop.HwndSource(
+          new System.Windows.Interop.HwndSource(
             new System.Windows.Interop.HwndSourceParameters());
         }
 
-        var r = new Run();
+        new Run();
         var versionInfo = FileVersionInfo.GetVersionInfo(typeof(System.Windows.Documents.Run).Assembly.Location);
         var version = new Version(versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart, versionInfo.ProductPrivatePart);
         isLoaded = version > new Version(3, 0, 6920, 1109);

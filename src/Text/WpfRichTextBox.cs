@@ -48,10 +48,10 @@ namespace Dorlalix.P5.WPF.Utils.Text
         {
             if (Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA)
             {
-                return (IWpfRichTextBox)new MTAWpfRichTextBox();
+                return new MTAWpfRichTextBox();
             }
 
-            return (IWpfRichTextBox)new WpfRichTextBox();
+            return new WpfRichTextBox();
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// <returns>XAML-строка.</returns>
         public string SaveFlowDocument()
         {
-            return P5XamlWriter.Save(richTextBox.Document as object);
+            return P5XamlWriter.Save(richTextBox.Document);
         }
 
         /// <summary>

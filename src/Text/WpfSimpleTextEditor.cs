@@ -589,8 +589,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
           richTextBox.HorizontalAlignment = HorizontalAlignment.Stretch;
         }
         richTextBox.UpdateLayout();
-        ScaleTransform transform = (richTextBox.RenderTransform as ScaleTransform);  
-        transform.ScaleX = value;
+        (richTextBox.RenderTransform as ScaleTransform).ScaleX = value;
       }
     }
 
@@ -611,8 +610,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
           richTextBox.VerticalAlignment = VerticalAlignment.Stretch;
         }
         richTextBox.UpdateLayout();
-        ScaleTransform transform = (richTextBox.RenderTransform as ScaleTransform);  
-        transform.ScaleY = value;
+        (richTextBox.RenderTransform as ScaleTransform).ScaleY = value;
 
       }
     }

@@ -242,7 +242,7 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 						(Double)formatSettings.FontSize ).ToString( "0.#", culture )
 					;
 
-					Preview.SetValue( TextElement.FontSizeProperty, formatSettings.FontSize * 96 / 72 );
+					Preview.SetValue( TextElement.FontSizeProperty, formatSettings.FontSize * WpfRenderer.DPI / 72 );
 				}
 				if( cbBaselineAlignment.SelectedItem != null ) {
 					UpdateBaselineAlignment();
@@ -428,7 +428,7 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 			this.FontSizeTextBox.Select( FontSizeTextBox.Text.Length, FontSizeTextBox.Text.Length );
 
 			formatSettings.FontSize = intSize;
-			Preview.SetValue( TextElement.FontSizeProperty, formatSettings.FontSize*96/72 );
+			Preview.SetValue( TextElement.FontSizeProperty, formatSettings.FontSize*WpfRenderer.DPI/72 );
 		}
 
 		//font sizes

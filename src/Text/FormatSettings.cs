@@ -269,7 +269,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             if (FontSize.HasValue)
             {
                 // Перевод из пунктов (72 dpi) в нативные пиксели (96 dpi)
-                helper.SetValue(TextElement.FontSizeProperty, FontSize * 96 / 72);
+                helper.SetValue(TextElement.FontSizeProperty, FontSize * WpfRenderer.DPI / 72);
             }
             if (TextDecorationCollection != null)
             {
@@ -285,7 +285,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             }
             if (FirstLineIndent.HasValue)
             {
-                helper.SetValue(Paragraph.TextIndentProperty, FirstLineIndent * 96 / 72);
+                helper.SetValue(Paragraph.TextIndentProperty, FirstLineIndent * WpfRenderer.DPI / 72);
             }
             if (BaselineAlignment.HasValue)
             {

@@ -149,7 +149,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 				if (fontSize > 0 && inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
 					DependencyProperty.UnsetValue.Equals(inline.ReadLocalValue(TextElement.FontSizeProperty)))
 				{
-					inline.FontSize = fontSize * 96d / 72d * WpfTextSelection.SUPERSCRIPT_RATIO;
+					inline.FontSize = fontSize * WpfRenderer.DPI / 72d * WpfTextSelection.SUPERSCRIPT_RATIO;
 				}
 			}
 		}
@@ -189,7 +189,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 			}
 			if (!double.NaN.Equals(FontSize) && FontSize > 0)
 			{
-				paragraph.FontSize = FontSize * 96d / 72d;
+				paragraph.FontSize = FontSize * WpfRenderer.DPI / 72d;
 			}
 			paragraph.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(Format.Foreground.A, Format.Foreground.R, Format.Foreground.G, Format.Foreground.B));
 			if (Format.IsBold)
@@ -265,7 +265,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 			}
 			if (!double.NaN.Equals(FontSize) && FontSize > 0)
 			{
-				textBlock.FontSize = FontSize * 96d / 72d;
+				textBlock.FontSize = FontSize * WpfRenderer.DPI / 72d;
 			}
 			textBlock.Foreground = new SolidColorBrush(System.Windows.Media.Color.FromArgb(Format.Foreground.A, Format.Foreground.R, Format.Foreground.G, Format.Foreground.B));
 			if (Format.IsBold)
@@ -341,7 +341,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 			{
 				Format.FontFamily = "";
 			}
-			fontSize = textBlock.FontSize * 72d / 96d;
+			fontSize = textBlock.FontSize * 72d / WpfRenderer.DPI;
 			if (textBlock.Foreground is SolidColorBrush)
 			{
 				Format.Foreground = System.Drawing.Color.FromArgb(((SolidColorBrush)(textBlock.Foreground)).Color.A, ((SolidColorBrush)(textBlock.Foreground)).Color.R, ((SolidColorBrush)(textBlock.Foreground)).Color.G, ((SolidColorBrush)(textBlock.Foreground)).Color.B);
@@ -380,7 +380,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 			{
 				Format.FontFamily = "";
 			}
-			fontSize = paragraph.FontSize * 72d / 96d;
+			fontSize = paragraph.FontSize * 72d / WpfRenderer.DPI;
 			if (paragraph.Foreground is SolidColorBrush)
 			{
 				Format.Foreground = System.Drawing.Color.FromArgb(((SolidColorBrush)(paragraph.Foreground)).Color.A, ((SolidColorBrush)(paragraph.Foreground)).Color.R, ((SolidColorBrush)(paragraph.Foreground)).Color.G, ((SolidColorBrush)(paragraph.Foreground)).Color.B);
@@ -418,7 +418,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 					if (inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline &&
 						!WpfTextSelection.IsAlignmentForIndividualSize(inline.BaselineAlignment))
 					{
-						inline.FontSize = fontSize * WpfTextSelection.SUPERSCRIPT_RATIO * 96d / 72d;
+						inline.FontSize = fontSize * WpfTextSelection.SUPERSCRIPT_RATIO * WpfRenderer.DPI / 72d;
 					}
 				}
 			}
@@ -510,7 +510,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
 			if (inlinesFormatHelper.FontSize.IsSet)
 			{
-				fontSize = inlinesFormatHelper.FontSize.Value * 72d / 96d;
+				fontSize = inlinesFormatHelper.FontSize.Value * 72d / WpfRenderer.DPI;
 				inlinesFormatHelper.ClearValue(WpfFormatProperty.wfpFontSize);
 			}
 		}
@@ -530,7 +530,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 					{
 						return false;
 					}
-					if (!inlinesFormatHelper.PropertyEqualsTo<double>(WpfFormatProperty.wfpFontSize, (fontSize * 96d / 72d)))
+					if (!inlinesFormatHelper.PropertyEqualsTo<double>(WpfFormatProperty.wfpFontSize, (fontSize * WpfRenderer.DPI / 72d)))
 					{
 						return false;
 					}

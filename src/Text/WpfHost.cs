@@ -112,7 +112,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
         public void MoveWindow(Rectangle rect)
         {
-            Win.SetWindowPos(this.Handle, new IntPtr(0), rect.Left, rect.Top, rect.Width, rect.Height, WinConst.SWP_NOACTIVATE | WinConst.SWP_NOOWNERZORDER | WinConst.SWP_NOZORDER | WinConst.SWP_NOCOPYBITS);
+            Win.SetWindowPos(this.Handle, IntPtr.Zero, rect.Left, rect.Top, rect.Width, rect.Height, WinConst.SWP_NOACTIVATE | WinConst.SWP_NOOWNERZORDER | WinConst.SWP_NOZORDER | WinConst.SWP_NOCOPYBITS);
         }
 
         public UIElement WpfElement
@@ -152,7 +152,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                     handled = LockMouseWheel;
                     break;
             }
-            return new IntPtr(0);
+            return IntPtr.Zero;
         }
 
         private static IntPtr DialogCodeHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
@@ -163,7 +163,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 return new IntPtr(WinConst.DLGC_WANTALLKEYS | WinConst.DLGC_WANTCHARS);
             }
 
-            return new IntPtr(0);
+            return IntPtr.Zero;
         }
     }
 }

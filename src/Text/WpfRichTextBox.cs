@@ -355,8 +355,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         public void RenderToHdc(IntPtr hdc, RectangleF rect, RectangleF clipRect)
         {
             PointF dpiFactor = WpfRenderer.GetDpiFactor(Graphics.FromHdc(hdc));
-            renderer.ElementHost.Width = (int)((rect.Width * 96 * dpiFactor.X) / 25.4f / ScaleX);
-            renderer.ElementHost.Height = (int)((rect.Height * 96 * dpiFactor.Y) / 25.4f / ScaleY);
+            renderer.ElementHost.Width = (int)((rect.Width * WpfRenderer.DPI * dpiFactor.X) / 25.4f / ScaleX);
+            renderer.ElementHost.Height = (int)((rect.Height * WpfRenderer.DPI * dpiFactor.Y) / 25.4f / ScaleY);
             renderRichTextBox.UpdateLayout();
             renderer.Render(hdc, rect, clipRect);
         }
@@ -364,8 +364,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         public MemoryStream RenderToPng(float DpiX, float DpiY, RectangleF rect)
         {
             PointF dpiFactor = WpfRenderer.GetDpiFactor(DpiX, DpiY);
-            renderer.ElementHost.Width = (int)((rect.Width * 96 * dpiFactor.X) / 25.4f / ScaleX);
-            renderer.ElementHost.Height = (int)((rect.Height * 96 * dpiFactor.Y) / 25.4f / ScaleY);
+            renderer.ElementHost.Width = (int)((rect.Width * WpfRenderer.DPI * dpiFactor.X) / 25.4f / ScaleX);
+            renderer.ElementHost.Height = (int)((rect.Height * WpfRenderer.DPI * dpiFactor.Y) / 25.4f / ScaleY);
             renderRichTextBox.UpdateLayout();
 
             return renderer.RenderWpfToPng(DpiX, DpiY, rect);

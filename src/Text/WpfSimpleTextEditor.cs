@@ -559,8 +559,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         p.TextAlignment          = (System.Windows.TextAlignment)value.Format.HorizontalAlignment;
         richTextBox.Document.Blocks.Add(p);
 
-        float pixelsPerMmX = dpiFactor.X * 96.0f / 25.4f;
-        float pixelsPerMmY = dpiFactor.Y * 96.0f / 25.4f;
+        float pixelsPerMmX = dpiFactor.X * WpfRenderer.DPI / 25.4f;
+        float pixelsPerMmY = dpiFactor.Y * WpfRenderer.DPI / 25.4f;
 
         richTextBox.Document.PagePadding = new Thickness(
             value.Format.PaddingLeft * pixelsPerMmX,

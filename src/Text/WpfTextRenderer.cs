@@ -45,8 +45,8 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         private void SizeTo(RectangleF rect, PointF dpiFactor)
         {
-            renderer.ElementHost.Width = (int)((rect.Width * 96 * dpiFactor.X) / 25.4f / ScaleX);
-            renderer.ElementHost.Height = (int)((rect.Height * 96 * dpiFactor.Y) / 25.4f / ScaleY);
+            renderer.ElementHost.Width = (int)((rect.Width * WpfRenderer.DPI * dpiFactor.X) / 25.4f / ScaleX);
+            renderer.ElementHost.Height = (int)((rect.Height * WpfRenderer.DPI * dpiFactor.Y) / 25.4f / ScaleY);
             textBlock.UpdateLayout();
         }
 

@@ -119,14 +119,14 @@ namespace Dorlalix.P5.WPF.Utils.Text
                         result /= SUPERSCRIPT_RATIO;
                     }
                     return Math.Round(
-                    result.Value * 72 / 96, 2, MidpointRounding.AwayFromZero);
+                    result.Value * 72 / WpfRenderer.DPI, 2, MidpointRounding.AwayFromZero);
                 }
                 // пройдемся по инлайнам, которые входят в выделенный текст, соберем их шрифты,
                 // убедимся, что шрифты этих инлайнов одинаковые и вернем его
                 foreach (Inline inline in TextPointerUtils.IntersectInlines(
                     richTextBox.Document, TextRange.Start, TextRange.End))
                 {
-                    double fontSize = inline.FontSize * 72 / 96;
+                    double fontSize = inline.FontSize * 72 / WpfRenderer.DPI;
                     if (inline.BaselineAlignment != System.Windows.BaselineAlignment.Baseline)
                     {
                         fontSize /= SUPERSCRIPT_RATIO;
@@ -146,7 +146,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
             set
             {
                 if(!value.HasValue) return;
-                TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, value * 96 / 72);
+                TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, value * WpfRenderer.DPI / 72);
                 // Если курсор в одной позиции
                 if(TextRange.Start.CompareTo(TextRange.End) == 0)
                 {
@@ -154,7 +154,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                         GetRangeProperty<System.Windows.BaselineAlignment>(Inline.BaselineAlignmentProperty);
                     if(alignment != System.Windows.BaselineAlignment.Baseline)
                     {
-                        TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, value * SUPERSCRIPT_RATIO * 96 / 72);
+                        TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, value * SUPERSCRIPT_RATIO * WpfRenderer.DPI / 72);
                     }
                 }
                 else
@@ -184,7 +184,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                     return null;
                 if(Double.NaN.Equals(value))
                     value = 0;
-                return value * 72 / 96;
+                return value * 72 / WpfRenderer.DPI;
             }
             set
             {
@@ -194,7 +194,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 {
                     foreach (Block block in TextPointerUtils.IntersectBlocks(richTextBox.Document, TextRange.Start, TextRange.End))
                     {
-                        block.LineHeight = (double)value * 96 / 72;
+                        block.LineHeight = (double)value * WpfRenderer.DPI / 72;
                     }
                 }
                 else
@@ -217,7 +217,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                 double value = 0;
                 if(!TryGetRangeProperty(Paragraph.TextIndentProperty, ref value))
                     return null;
-                return value * 72 / 96;
+                return value * 72 / WpfRenderer.DPI;
             }
             set
             {
@@ -228,7 +228,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
                     foreach(Block block in TextPointerUtils.IntersectBlocks(richTextBox.Document, TextRange.Start, TextRange.End))
                     {
                         if (block is Paragraph)
-                            (block as Paragraph).TextIndent = (double)value * 96 / 72;
+                            (block as Paragraph).TextIndent = (double)value * WpfRenderer.DPI / 72;
                     }
                 }
                 else

@@ -13,7 +13,7 @@ namespace Dorlalix.P5.WPF.Utils.Wpf2Gdi
   public static class WpfGdiRenderer
   {
     /// <summary>Миллиметров в единице WPF (1/96 дюйма). </summary>
-    private const float MM_PER_WPF_UNIT = 25.4f / 96f;
+    private const float MM_PER_WPF_UNIT = 25.4f / WpfRenderer.DPI;
 
     /// <summary>Цвет GDI+ с теми же A, R, G, B. </summary>
     public static Gdi.Color ToGdiPlus(this Color color)

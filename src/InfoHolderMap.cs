@@ -51,7 +51,7 @@ namespace Dorlalix.P5.WPF.Utils
             for (int ind = 0; ind < args.Length; ind++)
             {
                 Type parameterType = parameters[ind].ParameterType;
-                if (args[ind] == null ? parameterType.IsValueType : !parameterType.IsInstanceOfType(args[ind]))
+                if (args[ind] == null ? parameterType.IsValueType && Nullable.GetUnderlyingType(parameterType) == null : !parameterType.IsInstanceOfType(args[ind]))
                     return false;
             }
             return true;

@@ -111,14 +111,16 @@ namespace Dorlalix.P5.WPF.Utils
 
             holder.staThreadId = Win.GetCurrentThreadId();
 
+            //Создаем очередь сообщений потока до сигнала, иначе PostThreadMessage до GetMessage не доходит
+            System.Windows.Interop.MSG message;
+            Win.PeekMessage(out message, IntPtr.Zero, 0, 0, WinConst.PM_NOREMOVE);
+
             //Даем сигнал что STA поток инициализирован
             holder.resultEvent.Set();
 
             //STA поток будет выполнять цикл в котором он будет реагировать на сообщения,
-            //посылаемые сюда из основного потока. Для реагирования на сообщения не обходимо
-            //чтобы в потоке был хотя бы один объект WPF, если его нет, то поток не сможет
-            //ничего получить в сообщение.
-            System.Windows.Interop.MSG message;
+            //посылаемые сюда из основного потока. Для реагирования на сообщения необходима
+            //очередь сообщений потока, она создана выше.
             while (Win.GetMessage(out message, IntPtr.Zero, 0, 0))
             {
                 //Если сообщение относится к нашему протоколу приема сообщений, то мы

@@ -44,6 +44,9 @@ namespace Dorlalix.P5.WinDefs
         public static extern bool GetMessage(out System.Windows.Interop.MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax);
 
         [DllImport("user32.dll")]
+        public static extern bool PeekMessage(out System.Windows.Interop.MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
+
+        [DllImport("user32.dll")]
         public static extern bool TranslateMessage(ref System.Windows.Interop.MSG lpMsg);
 
         [DllImport("user32.dll")]
@@ -73,6 +76,8 @@ namespace Dorlalix.P5.WinDefs
         public const uint WS_CHILD = 0x40000000;
         public const uint WS_VISIBLE = 0x10000000;
         public const uint WS_CLIPCHILDREN = 0x02000000;
+
+        public const uint PM_NOREMOVE = 0x0000;
 
         public const uint SWP_NOZORDER = 0x0004;
         public const uint SWP_NOACTIVATE = 0x0010;

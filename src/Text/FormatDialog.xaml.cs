@@ -286,7 +286,7 @@ namespace Dorlalix.P5.WPF.Utils.Text {
 
 			switch( key ) {
 				case Key.Down:
-					if( listBox.SelectedIndex < listBox.Items.Count ) listBox.SelectedIndex += 1;
+					if( listBox.SelectedIndex < listBox.Items.Count - 1 ) listBox.SelectedIndex += 1;
 					break;
 				case Key.Up:
 					if( listBox.SelectedIndex > 0 ) listBox.SelectedIndex -= 1;

@@ -20,30 +20,23 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// <returns>Форматированный текст в виде объекта Reach.</returns>
         public static IWpfFormattedText Load(String xaml)
         {
-            try
-            {
-                if (xaml == null || xaml.Trim() == "")
-                {
-                    return null;
-                }
-
-				TextBlock textBlock = (TextBlock)P5XamlReader.Parse(xaml);
-
-                var ret = new WpfFormattedText();
-
-                ret.SetInlines(textBlock);
-
-                ret.SetFormat(textBlock);
-
-				if (Thread.CurrentThread.IsBackground)
-                    return new MTAWpfFormattedText( ret );
-
-                return ret;
-            }
-            catch (Exception)
+            if (xaml == null || xaml.Trim() == "")
             {
                 return null;
             }
+
+			TextBlock textBlock = (TextBlock)P5XamlReader.Parse(xaml);
+
+            var ret = new WpfFormattedText();
+
+            ret.SetInlines(textBlock);
+
+            ret.SetFormat(textBlock);
+
+			if (Thread.CurrentThread.IsBackground)
+                return new MTAWpfFormattedText( ret );
+
+            return ret;
         }
 
         /// <summary>

@@ -147,11 +147,9 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
         private void InitializeEvents()
         {
-            richTextBox.SelectionChanged += delegate(Object a, RoutedEventArgs b)
-            {
-                if (this.Callback != null)
-                    Callback.OnSelectionChanged();
-            };
+            //обработчик регистрируется один раз, сколько бы раз компонент ни вставляли и ни вынимали
+            richTextBox.SelectionChanged -= RichTextBox_SelectionChanged;
+            richTextBox.SelectionChanged += RichTextBox_SelectionChanged;
         }
 
         /// <summary>
@@ -199,13 +197,7 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// <param name="xaml">XAML-строка</param>
         public void LoadFlowDocument(string xaml)
         {
-            try
-            {
-                richTextBox.Document = (FlowDocument)P5XamlReader.Parse(xaml);
-            }
-            catch
-            {
-            }
+            richTextBox.Document = (FlowDocument)P5XamlReader.Parse(xaml);
 
             InvalidateDocument();
         }
@@ -354,7 +346,9 @@ namespace Dorlalix.P5.WPF.Utils.Text
         /// </summary>
         public void RenderToHdc(IntPtr hdc, RectangleF rect, RectangleF clipRect)
         {
-            PointF dpiFactor = WpfRenderer.GetDpiFactor(Graphics.FromHdc(hdc));
+            PointF dpiFactor;
+            using (Graphics graphics = Graphics.FromHdc(hdc))
+                dpiFactor = WpfRenderer.GetDpiFactor(graphics);
             renderer.ElementHost.Width = (int)((rect.Width * WpfRenderer.DPI * dpiFactor.X) / 25.4f / ScaleX);
             renderer.ElementHost.Height = (int)((rect.Height * WpfRenderer.DPI * dpiFactor.Y) / 25.4f / ScaleY);
             renderRichTextBox.UpdateLayout();

@@ -518,16 +518,32 @@ namespace Dorlalix.P5.WPF.Utils.Text
 
                 if ((value != Dorlalix.P5.WPF.Utils.Text.BaselineAlignment.Baseline) && (prevAlignment == System.Windows.BaselineAlignment.Baseline))
                 {
-                    TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, fontSize * SUPERSCRIPT_RATIO);
+                    ScaleFontSize(fontSize, SUPERSCRIPT_RATIO);
                 }
 
                 if ((value == Dorlalix.P5.WPF.Utils.Text.BaselineAlignment.Baseline) && (prevAlignment != System.Windows.BaselineAlignment.Baseline))
                 {
-                    TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, fontSize / SUPERSCRIPT_RATIO);
+                    ScaleFontSize(fontSize, 1 / SUPERSCRIPT_RATIO);
                 }
             }
         }
         
+        /// <summary>
+        /// Масштабирует размер шрифта каждого инлайна выделения (пустому выделению задает fontSize * ratio)
+        /// </summary>
+        void ScaleFontSize(double fontSize, double ratio)
+        {
+            if (TextRange.IsEmpty)
+            {
+                TextRange.ApplyPropertyValue(TextElement.FontSizeProperty, fontSize * ratio);
+                return;
+            }
+            foreach (Inline inline in TextPointerUtils.InlinesBetween(richTextBox.Document, TextRange.Start, TextRange.End))
+            {
+                inline.FontSize *= ratio;
+            }
+        }
+
         /// <summary>
         /// Горизонтальное выравнивание
         /// </summary>

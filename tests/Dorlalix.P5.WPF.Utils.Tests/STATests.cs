@@ -15,6 +15,12 @@ namespace Dorlalix.P5.WPF.Utils.Tests
             public object Load(object value) { return new Wrapped { Text = ((string)value).Substring(6) }; }
         }
 
+        private sealed class Sized
+        {
+            public double? Size;
+            public void Resize(double? size) { Size = size; }
+        }
+
         [Fact]
         public void SerializersMapSendsWrappedArgumentsThroughTheirSerializer()
         {
@@ -40,6 +46,18 @@ namespace Dorlalix.P5.WPF.Utils.Tests
 
             Assert.Equal(typeof(string), fromString.GetParameters()[0].ParameterType);
             Assert.Equal(typeof(Stream), fromStream.GetParameters()[0].ParameterType);
+        }
+
+        [Fact]
+        public void LookupPassesNullToANullableValueParameter()
+        {
+            var sized = new Sized { Size = 1 };
+            object[] args = { null };
+            MemberInfo resize = new InfoHolderMap().Get<Sized>().Lookup("Resize", args, false);
+
+            ReflectionInvoker.InternalInvoke(resize, sized, args);
+
+            Assert.Null(sized.Size);
         }
 
         [Fact]
